@@ -1,0 +1,7 @@
+public class Unlockable
+{
+	public int roster;
+	public int index;
+	public int reqHigh;
+	public int reqTotal;
+}
