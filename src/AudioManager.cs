@@ -282,8 +282,8 @@ public class AudioManager : MonoBehaviour {
 		bool loop, 
 		float fadeIn, 
 		float fadeOut, 
-		float prevFadeOut, 
-		float delay)
+		float prevFadeOut = 0f, 
+		float delay = 0f)
 	{
 		AudioGroup ag = null;
 		GetAudioGroup(source, key, out ag);

@@ -16,7 +16,7 @@ public class PanelBackdrop : _PanelBase {
 		_instance = this;
 	}
 	
-	public void SetPanelAlpha(float alpha, float duration) {
+	public void SetPanelAlpha(float alpha, float duration = 0.5f) {
 		TweenAlpha.Begin(spriteBkg, duration, alpha);
 	}
 }

@@ -131,9 +131,9 @@ public class PlayerSaveData
 	{
 		for(int i = 0; i < GameManager.PersistentData.Unlocks.Length; i++)
 		{
-			// This adds array positions rather than Unlockable.index values, and does not check
-			// for entries already present.
-			_playerUnlocks.Add(i);
+			// Adds each entry's Unlockable.index, once.
+			if(!_playerUnlocks.Contains(GameManager.PersistentData.Unlocks[i].index))
+				_playerUnlocks.Add(GameManager.PersistentData.Unlocks[i].index);
 		}
 	}
 
