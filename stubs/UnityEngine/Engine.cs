@@ -12,6 +12,8 @@ namespace UnityEngine
 	public static class Engine
 	{
 		internal static readonly List<GameObject> roots = new List<GameObject>();
+		/// <summary>The scene's root objects, for a host to look into.</summary>
+		public static IEnumerable<GameObject> Roots { get { return roots; } }
 		internal static readonly List<Object> pendingDestroy = new List<Object>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();

@@ -1,0 +1,66 @@
+// Test helpers: boot the game through the start's scene builder and read its state.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+static class Game
+{
+	/// <summary>Boots into MENU with a fresh data folder, or the one given (to load a save).</summary>
+	public static void Boot(string dataPath = null)
+	{
+		Application.persistentDataPath = dataPath ?? NewFolder();
+		Scene.Boot();
+		RunUntil(() => GameManager.State == GameManager.GameState.MENU);
+	}
+
+	public static string NewFolder()
+	{
+		string path = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(path);
+		return path;
+	}
+
+	public static void RunUntil(Func<bool> done, float seconds = 10f)
+	{
+		for (int i = 0; i < seconds * 30 && !done(); i++) Engine.Step();
+		Assert.True(done(), "condition not met in " + seconds + " s");
+	}
+
+	/// <summary>From MENU into a run.</summary>
+	public static void Play()
+	{
+		GameManager.Instance.AttemptChangeState(GameManager.GameState.GAME);
+		Engine.Step();
+	}
+
+	public static GameObject Find(string path)
+	{
+		string[] parts = path.Split(new[] { '/' }, 2);
+		GameObject root = Engine.Roots.First(g => g.name == parts[0]);
+		return parts.Length == 1 ? root : root.transform.FindChild(parts[1]).gameObject;
+	}
+
+	public static GameObject Panel(string name) { return Find("UIManager/UICamera/" + name); }
+
+	public static PlayerController Player { get { return Get<PlayerController>(UnitManager.Instance, "player"); } }
+
+	public static T Get<T>(object target, string field)
+	{
+		for (Type t = target.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+			if (f != null) return (T)f.GetValue(target);
+		}
+		throw new MissingFieldException(field);
+	}
+
+	public static T Get<T>(Type type, string field)
+	{
+		return (T)type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
+	}
+}
