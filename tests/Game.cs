@@ -1,5 +1,6 @@
 // Test helpers: boot the game through the start's scene builder and read its state.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -45,6 +46,11 @@ static class Game
 		return parts.Length == 1 ? root : root.transform.FindChild(parts[1]).gameObject;
 	}
 
+	public static List<GameObject> Children(GameObject parent)
+	{
+		return Enumerable.Range(0, parent.transform.childCount).Select(i => parent.transform.GetChild(i).gameObject).ToList();
+	}
+
 	public static GameObject Panel(string name) { return Find("UIManager/UICamera/" + name); }
 
 	public static PlayerController Player { get { return Get<PlayerController>(UnitManager.Instance, "player"); } }
@@ -63,4 +69,22 @@ static class Game
 	{
 		return (T)type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
 	}
+}
+
+static class Units
+{
+	public static Dictionary<UnitManager.UnitType, List<UnitController>> Pools
+	{
+		get { return Game.Get<Dictionary<UnitManager.UnitType, List<UnitController>>>(UnitManager.Instance, "unitDict"); }
+	}
+
+	public static List<UnitController> Active { get { return Pools.Values.SelectMany(l => l).Where(u => u.Active).ToList(); } }
+
+	/// <summary>A pooled enemy placed at pos through the game's swarm spawn.</summary>
+	public static EnemyController At(float x, float y, UnitManager.UnitType type = UnitManager.UnitType.ENEMY_SWARM_SMALL)
+	{
+		return (EnemyController)UnitManager.Instance.SpawnSwarmUnit(type, new Vector2(x, y));
+	}
+
+	public static AudioSource Source(string name) { return Game.Find("GameManager/AudioManager/" + name + "_Source").GetComponent<AudioSource>(); }
 }
