@@ -285,7 +285,7 @@ public class PlayTests
 	public void MusicIntensityFollowsTheUnitCountAtMostEveryTwoSeconds()
 	{
 		Game.Boot();
-		Game.Play();
+		// In the menu, so that no timed spawn changes the count meanwhile.
 		var levels = new List<int>();
 		System.Action<int, float> record = (level, delay) => levels.Add(level);
 		UnitManager.OnMusicIntensityChangedEvent += record;
