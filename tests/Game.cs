@@ -15,6 +15,7 @@ static class Game
 	public static void Boot(string dataPath = null)
 	{
 		Application.persistentDataPath = dataPath ?? NewFolder();
+		UnityEngine.Random.InitState(7);
 		Scene.Boot();
 		RunUntil(() => GameManager.State == GameManager.GameState.MENU);
 	}
