@@ -60,6 +60,7 @@ namespace UnityEngine
 			PlayerPrefs.DeleteAll();
 			Application.Reset();
 			Resources.cache.Clear();
+			Debug.Lines.Clear();
 		}
 
 		internal static void LoadLevel(string name) { levelToLoad = name; }
