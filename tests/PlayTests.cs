@@ -70,8 +70,8 @@ public class PlayTests
 		PlayerController.OnPlayerRotateEvent += record;
 		Input.SetKey(KeyCode.LeftArrow, true);
 		Engine.Run(0.5f);
-		float angle = player.transform.rotation.eulerAngles.z;
-		Assert.True(angle > 5f);
+		float left = player.transform.up.x;
+		Assert.True(left < -0.1f);
 		Assert.Equal("HeadTurn_Left", player.anim.played.Last());
 		Input.SetKey(KeyCode.LeftArrow, false);
 		Engine.Step();
@@ -80,7 +80,7 @@ public class PlayTests
 		Application.platform = RuntimePlatform.Android;
 		Input.touches.Add(new Touch { position = new Vector2(1000, 300) });
 		Engine.Run(0.5f);
-		Assert.True(player.transform.rotation.eulerAngles.z < angle);
+		Assert.True(player.transform.up.x > left);
 		Assert.Equal("HeadTurn_Right", player.anim.played.Last());
 		Input.touches.Clear();
 		Engine.Step();
@@ -182,7 +182,7 @@ public class PlayTests
 		Game.Play();
 		ScoreManager.Instance.Score = 4;
 		EnemyController centre = Units.At(0, 0.3f), away = Units.At(0, 4);
-		Game.Player.SendMessage("OnTriggerEnter2D", centre.GetComponent<BoxCollider2D>());
+		Game.Player.gameObject.SendMessage("OnTriggerEnter2D", centre.GetComponent<BoxCollider2D>());
 		Assert.Equal(GameState.GAME_OVER, GameManager.State);
 		Assert.Equal(0f, Time.timeScale);
 		string shot = Path.Combine(Application.persistentDataPath, SocialManager.SCREENSHOT_NAME);

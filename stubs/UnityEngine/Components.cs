@@ -32,7 +32,6 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 		public int sortingOrder;
 		public Material sharedMaterial;
 	}
@@ -59,11 +58,10 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		public bool isPlaying { get; private set; }
-		public int clears { get; private set; }
 		public void Play() { isPlaying = true; }
 		public void Play(bool withChildren) { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
-		public void Clear() { clears++; }
+		public void Clear() { }
 	}
 
 	/// <summary>Remembers every state it was told to play, newest last.</summary>

@@ -27,7 +27,7 @@ namespace UnityEngine
 		internal static void Reset() { timeScale = 1f; deltaTime = time = unscaledDeltaTime = unscaledTime = 0; }
 	}
 
-	public enum RuntimePlatform { OSXEditor, WindowsEditor, LinuxPlayer, IPhonePlayer, Android }
+	public enum RuntimePlatform { LinuxPlayer, IPhonePlayer, Android }
 
 	public static class Application
 	{
@@ -74,7 +74,7 @@ namespace UnityEngine
 			"iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
 	}
 
-	public enum KeyCode { None, LeftArrow, RightArrow, Escape }
+	public enum KeyCode { LeftArrow, RightArrow, Escape }
 
 	public struct Touch
 	{
@@ -120,7 +120,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, int> ints = new Dictionary<string, int>();
 		public static bool HasKey(string key) { return ints.ContainsKey(key); }
 		public static int GetInt(string key) { int v; return ints.TryGetValue(key, out v) ? v : 0; }
-		public static void SetInt(string key, int value) { ints[key] = value; }
 		public static void DeleteAll() { ints.Clear(); }
 	}
 
