@@ -22,7 +22,7 @@ namespace UnityEngine
 		/// <summary>The host's scene builder: builds the objects of the level with this index.</summary>
 		public static Action<int> BuildLevel;
 		public static string[] Levels = new string[0];
-		public static int Frame { get; private set; }
+		internal static int Frame { get; private set; }
 
 		/// <summary>Runs one frame: time, Start, Update, coroutines, then destruction and level loads.</summary>
 		public static void Step()
