@@ -63,18 +63,22 @@ public abstract class UITweener : MonoBehaviour
 
 	protected abstract void OnUpdate(float t);
 
-	/// <summary>Restarts the tween from its current value towards the new target.</summary>
-	protected static T Begin<T>(GameObject go, float duration) where T : UITweener
+	/// <summary>The tween on go, added when it has none.</summary>
+	protected static T Get<T>(GameObject go) where T : UITweener
 	{
-		T tween = go.GetComponent<T>() ?? go.AddComponent<T>();
-		tween.duration = duration;
-		tween.factor = 0f;
-		tween.direction = 1;
-		tween.method = Method.Linear;
-		tween.style = Style.Once;
-		tween.enabled = true;
-		if (duration <= 0f) { tween.Sample(1f); tween.enabled = false; }
-		return tween;
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
+	}
+
+	/// <summary>Restarts the tween from its start towards its target; a zero duration lands at once.</summary>
+	protected void Play(float duration)
+	{
+		this.duration = duration;
+		factor = 0f;
+		direction = 1;
+		method = Method.Linear;
+		style = Style.Once;
+		enabled = true;
+		if (duration <= 0f) { Sample(1f); enabled = false; }
 	}
 
 	void Update()
@@ -107,11 +111,11 @@ public class TweenAlpha : UITweener
 
 	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
 	{
-		UIWidget widget = go.GetComponent<UIWidget>();
-		TweenAlpha tween = go.GetComponent<TweenAlpha>() ?? go.AddComponent<TweenAlpha>();
-		tween.from = widget.alpha;
+		TweenAlpha tween = Get<TweenAlpha>(go);
+		tween.from = go.GetComponent<UIWidget>().alpha;
 		tween.to = alpha;
-		return Begin<TweenAlpha>(go, duration);
+		tween.Play(duration);
+		return tween;
 	}
 }
 
@@ -123,10 +127,11 @@ public class TweenWidth : UITweener
 
 	public static TweenWidth Begin(UIWidget widget, float duration, int width)
 	{
-		TweenWidth tween = widget.GetComponent<TweenWidth>() ?? widget.gameObject.AddComponent<TweenWidth>();
+		TweenWidth tween = Get<TweenWidth>(widget.gameObject);
 		tween.from = widget.width;
 		tween.to = width;
-		return Begin<TweenWidth>(widget.gameObject, duration);
+		tween.Play(duration);
+		return tween;
 	}
 }
 
