@@ -49,7 +49,7 @@ namespace UnityEngine
 		internal bool activeSelfFlag = true;
 		internal bool keepOnLoad;
 		internal bool inScene;
-		internal Prefab.Node source;
+		internal System.Text.Json.JsonElement? source;
 		public int layer;
 		public Transform transform { get; private set; }
 

@@ -16,16 +16,11 @@ namespace UnityEngine
 {
 	internal static class Prefab
 	{
-		internal class Node
-		{
-			public JsonElement json;
-		}
-
 		static Dictionary<string, Type> types;
 
-		internal static GameObject Load(string path, string text)
+		internal static GameObject Load(string text)
 		{
-			return Build(new Node { json = JsonDocument.Parse(text).RootElement }, false);
+			return Build(JsonDocument.Parse(text).RootElement, false);
 		}
 
 		internal static Object Instantiate(Object original, Vector3? position = null, Quaternion? rotation = null)
@@ -33,7 +28,7 @@ namespace UnityEngine
 			GameObject source = original as GameObject;
 			if (source == null || source.source == null)
 				throw new NotSupportedException("The engine stand-in instantiates prefabs only");
-			GameObject copy = Build(source.source, true);
+			GameObject copy = Build(source.source.Value, true);
 			copy.name = source.name + "(Clone)";
 			if (position.HasValue) copy.transform.localPosition = position.Value;
 			if (rotation.HasValue) copy.transform.localRotation = rotation.Value;
@@ -41,11 +36,11 @@ namespace UnityEngine
 			return copy;
 		}
 
-		static GameObject Build(Node node, bool inScene)
+		static GameObject Build(JsonElement json, bool inScene)
 		{
 			var built = new List<KeyValuePair<Component, JsonElement>>();
-			GameObject root = Create(node.json, null, inScene, built);
-			root.source = node;
+			GameObject root = Create(json, null, inScene, built);
+			root.source = json;
 			foreach (var pair in built)
 				foreach (JsonProperty p in pair.Value.EnumerateObject())
 					if (p.Name != "class") SetMember(pair.Key, p.Name, p.Value, root);

@@ -165,7 +165,7 @@ namespace UnityEngine
 				o = found == null ? null : new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(found) };
 			}
 			else if (type == typeof(GameObject))
-				o = File.Exists(file + ".prefab") ? Prefab.Load(path, File.ReadAllText(file + ".prefab")) : null;
+				o = File.Exists(file + ".prefab") ? Prefab.Load(File.ReadAllText(file + ".prefab")) : null;
 			else
 			{
 				o = (Object)Activator.CreateInstance(type);
