@@ -89,9 +89,9 @@ public class AchievementManager : MonoBehaviour
 	#region Authentication
 	public void AuthenticateUser(AuthComplete authComplete)
 	{
+		_authComplete = authComplete;
 		if(!IsUserAuthenticated("Authentication"))
 		{
-			_authComplete = authComplete;
 			// Started by name so ProcessAuthentication can stop it by name.
 			StartCoroutine("DelayedAuthenticateTimer");		
 			UIManager.Instance.ShowConnecting("ConnectGooglePlay");

@@ -118,10 +118,12 @@ public class PlayerSaveData
 	}
 		
 	/// <summary>
-	/// Returns null once the unlock index passes the end of the configured array.
+	/// Returns the first entry, in config order, not yet unlocked; null once all are unlocked.
 	/// </summary>
 	public Unlockable GetNextUnlock()
 	{
+		while(_playerUnlockIndex < GameManager.PersistentData.Unlocks.Length && _playerUnlocks.Contains(GameManager.PersistentData.Unlocks[_playerUnlockIndex].index))
+			_playerUnlockIndex++;
 		if(_playerUnlockIndex < GameManager.PersistentData.Unlocks.Length)
 			return GameManager.PersistentData.Unlocks[_playerUnlockIndex];
 		return null;

@@ -177,6 +177,7 @@ public class PlayerWeapon : Weapon
 
 			// Reset material
 			weaponMaterial.mainTexture = weaponTexture;
+			scroll = scrollMax;
 			// A forced reset cuts the bonus sound at once; a normal end fades it over 0.4 seconds.
 			AudioManager.Instance.FadeAudio(AudioManager.SFXType.PLAYER_BONUS, force ? 0f : 0.4f);
 

@@ -126,6 +126,10 @@ public class PlayTests
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(50f, weapon.Damage);
 		Game.RunUntil(() => weapon.Damage == 5f, 2f);
+		Engine.Run(1f);
+		Material beam = weapon.weaponRenderer.sharedMaterial;
+		Assert.Same(weapon.weaponTexture, beam.mainTexture);
+		Assert.Equal(Game.Get<float>(weapon, "_size") / 7.5f * weapon.scrollMax, beam.mainTextureScale.x, 3);
 
 		UnitManager.Instance.ActivateBonus(PlayerBonus.BonusType.SHIELD);
 		GameObject shield = Game.Find("UnitManager/Units/Shield");

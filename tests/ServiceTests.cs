@@ -50,10 +50,12 @@ public class ServiceTests
 		Assert.True(save.CheckUnlocks());
 		Assert.True(save.IsPlayerUnlocked(4));
 		Assert.False(save.IsPlayerUnlocked(3));
+		Assert.Equal(3, save.GetNextUnlock().index);
 		Assert.False(save.CheckUnlocks());
 		save.UnlockAll();
 		save.UnlockAll();
 		Assert.Equal(new[] { 1, 2, 4, 3, 5, 6, 7 }, save.PlayerUnlocks);
+		Assert.Null(save.GetNextUnlock());
 		Assert.False(save.PlayerUnlockAll);
 
 		Game.Boot();
@@ -102,6 +104,10 @@ public class ServiceTests
 		Assert.False(Game.Panel("PanelConnect").activeSelf);
 		Assert.Equal(40, PlayGameServices.scores[AchievementManager.LEADERBOARD_ID]);
 		Assert.Equal(new[] { "YOUR_ACHIEVEMENT_ID_2" }, PlayGameServices.achievements);
+		int answers = 0;
+		AchievementManager.Instance.AuthenticateUser(ok => answers += ok ? 1 : 10);
+		Engine.Run(1f);
+		Assert.Equal(1, answers);
 		Assert.True(AchievementManager.ShowLeaderboardUI());
 		Assert.Equal(AchievementManager.LEADERBOARD_ID, PlayGameServices.leaderboardShown);
 		Assert.Equal(ReportError.NULL, AchievementManager.ReportLeaderboardScore(50));
