@@ -69,6 +69,7 @@ public class AudioManager : MonoBehaviour {
 				{
 					musicSources[i].Mute(true);
 				}
+				musicSourceMain.Mute(true);
 			}
 			else
 			{
@@ -80,6 +81,7 @@ public class AudioManager : MonoBehaviour {
 				{
 					musicSources[i].Mute(_muteMusic);
 				}
+				musicSourceMain.Mute(_muteMusic);
 			}
 			_muteAd = value;
 		}

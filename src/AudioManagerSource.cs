@@ -60,12 +60,12 @@ public class AudioManagerSource : MonoBehaviour
 		if(fade > 0)
 		{
 			float vol = audioSource.volume;
-			float volChange = -(audioSource.volume / fade * Time.deltaTime);
+			float volChange = -(audioSource.volume / fade);
 			while(audioSource.isPlaying && vol > 0)
 			{
 				if(!_mute)
 				{
-					vol += volChange;
+					vol += volChange * Time.deltaTime;
 					audioSource.volume = vol;
 				}
 				yield return 0;
@@ -84,12 +84,12 @@ public class AudioManagerSource : MonoBehaviour
 		if(audioSource.isPlaying && prevFadeOut > 0)
 		{
 			float vol = audioSource.volume;
-			float volChange = -(audioSource.volume / prevFadeOut * Time.deltaTime);
+			float volChange = -(audioSource.volume / prevFadeOut);
 			while(audioSource.isPlaying && vol > 0)
 			{
 				if(!_mute)
 				{
-					vol += volChange;
+					vol += volChange * Time.deltaTime;
 					audioSource.volume = vol;
 				}
 				yield return 0;
@@ -112,13 +112,13 @@ public class AudioManagerSource : MonoBehaviour
 			{
 				audioSource.volume = 0;
 				float vol = audioSource.volume;
-				float volChange = volume / fadeIn * Time.deltaTime;
+				float volChange = volume / fadeIn;
 				audioSource.Play();
 				while(vol < volume)
 				{
 					if(!_mute)
 					{
-						vol += volChange;
+						vol += volChange * Time.deltaTime;
 						audioSource.volume = vol;
 					}
 					yield return 0;
@@ -134,14 +134,14 @@ public class AudioManagerSource : MonoBehaviour
 			{
 				audioSource.volume = volume;
 				float vol = audioSource.volume;
-				float volChange = -volume / fadeOut * Time.deltaTime;
-				float waitTime = clip.length - prevFadeOut - fadeIn - fadeOut;
+				float volChange = -volume / fadeOut;
+				float waitTime = clip.length - fadeIn - fadeOut;
 				yield return new WaitForSeconds(waitTime);
 				while(vol > 0)
 				{
 					if(!_mute)
 					{
-						vol += volChange;
+						vol += volChange * Time.deltaTime;
 						audioSource.volume = vol;
 					}
 					yield return 0;
@@ -176,6 +176,6 @@ public class AudioManagerSource : MonoBehaviour
 			yield return 0;
 		}
 		currentClipVolume = vol;
-		audioSource.volume = vol;
+		audioSource.volume = vol * currentVolume;
 	}
 }

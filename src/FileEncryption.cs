@@ -7,7 +7,7 @@ public static class FileEncryption
 
 	public static byte[] Encryption(string input) {
 		input = input.Replace(" ", "+");
-		byte[] inputArray = Encoding.ASCII.GetBytes(input);
+		byte[] inputArray = Encoding.UTF8.GetBytes(input);
 
 		RijndaelManaged tdes = new RijndaelManaged();
 		tdes.Key = Encoding.ASCII.GetBytes(KEY);
@@ -27,6 +27,6 @@ public static class FileEncryption
 
 		ICryptoTransform cTransform = tdes.CreateDecryptor();
 		byte[] resultArray = cTransform.TransformFinalBlock(input, 0, input.Length);
-		return Encoding.ASCII.GetString(resultArray);
+		return Encoding.UTF8.GetString(resultArray);
 	}
 }

@@ -154,6 +154,10 @@ public class UiAudioTests
 		Assert.False(ui.mute);
 		Assert.True(Units.Source("Music_3").mute);
 		audio.MuteMusic = false;
+		audio.MuteAd = true;
+		Assert.True(Units.Source("Music").mute);
+		audio.MuteAd = false;
+		Assert.False(Units.Source("Music").mute);
 
 		audio.PlayAudio(SFX.PLAYER_AMBIENT, "Idle", true);
 		audio.PauseAudio(true);
