@@ -7,7 +7,7 @@ using Xunit;
 public class BootTests
 {
 	[Fact]
-	public void J1_StartReachesTheMenuWithEverythingLoaded()
+	public void StartReachesTheMenuWithEverythingLoaded()
 	{
 		Game.Boot();
 		Assert.Equal(UIManager.UIState.MENU, UIManager.State);

@@ -7,7 +7,7 @@ using Xunit;
 public class PlainTests
 {
 	[Fact]
-	public void J17_AnalyticsBucketsAndEvents()
+	public void AnalyticsBucketsAndEvents()
 	{
 		Assert.Equal("0 - 50", AnalyticsManager.GetScoreThreshold(50));
 		Assert.Equal("51 - 100", AnalyticsManager.GetScoreThreshold(51));
@@ -40,7 +40,7 @@ public class PlainTests
 	}
 
 	[Fact]
-	public void J23_TriangulatesEitherWindingAndNeedsThreePoints()
+	public void TriangulatesEitherWindingAndNeedsThreePoints()
 	{
 		// An L shape of area 3, counter-clockwise, then clockwise.
 		var ccw = new List<Vector2> { new Vector2(0, 0), new Vector2(2, 0), new Vector2(2, 1), new Vector2(1, 1), new Vector2(1, 2), new Vector2(0, 2) };

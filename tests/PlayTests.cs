@@ -9,7 +9,7 @@ using UnitType = UnitManager.UnitType;
 public class PlayTests
 {
 	[Fact]
-	public void J2_StartingARunResetsScoreUnitsAndPlayer()
+	public void StartingARunResetsScoreUnitsAndPlayer()
 	{
 		Game.Boot();
 		ScoreManager.Instance.Score = 7;
@@ -30,7 +30,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J3_WavesSpawnAtTheRingAndTheLevelRises()
+	public void WavesSpawnAtTheRingAndTheLevelRises()
 	{
 		Game.Boot();
 		Game.Play();
@@ -51,7 +51,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J4_KeysAndTouchesTurnThePlayerAndTheBeamStopsAtAnEnemy()
+	public void KeysAndTouchesTurnThePlayerAndTheBeamStopsAtAnEnemy()
 	{
 		Game.Boot();
 		Game.Play();
@@ -89,7 +89,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J5_TheBeamKillsAnEnemyForItsScore()
+	public void TheBeamKillsAnEnemyForItsScore()
 	{
 		Game.Boot();
 		Game.Play();
@@ -108,7 +108,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J6_RepelUpgradeAndShield()
+	public void RepelUpgradeAndShield()
 	{
 		Game.Boot();
 		Game.Play();
@@ -163,7 +163,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J7_SplitAndSwarmSpawnsTakeFreePooledUnits()
+	public void SplitAndSwarmSpawnsTakeFreePooledUnits()
 	{
 		Game.Boot();
 		Game.Play();
@@ -180,7 +180,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J8_DeathRunsToResultsAndEndgame()
+	public void DeathRunsToResultsAndEndgame()
 	{
 		Game.Boot();
 		Game.Play();
@@ -217,7 +217,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J9_PauseFreezesTheRunAndResumeKeepsIt()
+	public void PauseFreezesTheRunAndResumeKeepsIt()
 	{
 		Game.Boot();
 		Game.Play();
@@ -244,7 +244,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J14_ChangingAndHidingThePlayer()
+	public void ChangingAndHidingThePlayer()
 	{
 		Game.Boot();
 		UIManager.Instance.AttemptUITransition(UIManager.UIState.SETTINGS);

@@ -12,7 +12,7 @@ public class ServiceTests
 	static PanelPopup Popup { get { return Game.Panel("PanelPopup").GetComponent<PanelPopup>(); } }
 
 	[Fact]
-	public void J12_ScoresAreSavedEncryptedAndLoadedAtTheNextStart()
+	public void ScoresAreSavedEncryptedAndLoadedAtTheNextStart()
 	{
 		string data = Game.NewFolder();
 		Game.Boot(data);
@@ -41,7 +41,7 @@ public class ServiceTests
 	}
 
 	[Fact]
-	public void J13_UnlocksFollowTheConfig()
+	public void UnlocksFollowTheConfig()
 	{
 		Game.Boot();
 		PlayerSaveData save = GameManager.SaveData;
@@ -84,7 +84,7 @@ public class ServiceTests
 	}
 
 	[Fact]
-	public void J15_PlayGamesSignInLeaderboardAndAchievements()
+	public void PlayGamesSignInLeaderboardAndAchievements()
 	{
 		Application.persistentDataPath = Game.NewFolder();
 		Scene.Boot();
@@ -130,7 +130,7 @@ public class ServiceTests
 	}
 
 	[Fact]
-	public void J16_AdsAreCachedOnceAndAShownAdStopsTimeUntilClosed()
+	public void AdsAreCachedOnceAndAShownAdStopsTimeUntilClosed()
 	{
 		Game.Boot();
 		AdManager.CacheAd_ChartboostAd(CBLocation.GameOver);
@@ -153,7 +153,7 @@ public class ServiceTests
 	}
 
 	[Fact]
-	public void J18_PurchasesAgainstBillingThatAnswersUnpaid()
+	public void PurchasesAgainstBillingThatAnswersUnpaid()
 	{
 		Game.Boot();
 		IAP.Data product = IAP.GetIAPDataForID(Roster1);
@@ -187,7 +187,7 @@ public class ServiceTests
 	}
 
 	[Fact]
-	public void J19_TwitterSignInAndPostsWithAndWithoutTheScreenshot()
+	public void TwitterSignInAndPostsWithAndWithoutTheScreenshot()
 	{
 		Game.Boot();
 		Assert.False(SocialManager.PostTwitter("Scored 5"));

@@ -17,7 +17,7 @@ public class UiAudioTests
 	static PanelPopup Popup { get { return Game.Panel("PanelPopup").GetComponent<PanelPopup>(); } }
 
 	[Fact]
-	public void J10_TheBackKeyInEachState()
+	public void TheBackKeyInEachState()
 	{
 		Game.Boot();
 		Back();
@@ -74,7 +74,7 @@ public class UiAudioTests
 	}
 
 	[Fact]
-	public void J11_PanelsSplashAndConnectingText()
+	public void PanelsSplashAndConnectingText()
 	{
 		Game.Boot();
 		Engine.Run(0.6f);
@@ -121,7 +121,7 @@ public class UiAudioTests
 	}
 
 	[Fact]
-	public void J20_AudioCallsMutesPauseAndIntensity()
+	public void AudioCallsMutesPauseAndIntensity()
 	{
 		Game.Boot();
 		AudioManager audio = AudioManager.Instance;
@@ -203,7 +203,7 @@ public class UiAudioTests
 	}
 
 	[Fact]
-	public void J21_BackgroundFlashesAndEffects()
+	public void BackgroundFlashesAndEffects()
 	{
 		Game.Boot();
 		Animator background = BackgroundManager.Instance.anim;
@@ -233,7 +233,7 @@ public class UiAudioTests
 	}
 
 	[Fact]
-	public void J22_TheSettingsSlotShowsEachPlayerState()
+	public void TheSettingsSlotShowsEachPlayerState()
 	{
 		Game.Boot();
 		UIManager.Instance.AttemptUITransition(UIState.SETTINGS);
