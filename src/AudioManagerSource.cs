@@ -35,11 +35,11 @@ public class AudioManagerSource : MonoBehaviour
 		audioSource.Play();
 	}
 	
-	public void PlayAudioQueued(AudioClip clipName, float volume, bool loop, float pitch, float fadeIn, float fadeOut, float prevFadeOut, float delay = 0)
+	public void PlayAudioQueued(AudioClip clip, float volume, bool loop, float pitch, float fadeIn, float fadeOut, float prevFadeOut, float delay = 0)
 	{
 		currentClipVolume = volume;
 		StopAllCoroutines();
-		StartCoroutine(DelayedQueueAudio(clipName, volume * currentVolume, loop, pitch, fadeIn, fadeOut, prevFadeOut, delay));
+		StartCoroutine(DelayedQueueAudio(clip, volume * currentVolume, loop, pitch, fadeIn, fadeOut, prevFadeOut, delay));
 	}
 	
 	public void StopAudio()
@@ -74,7 +74,7 @@ public class AudioManagerSource : MonoBehaviour
 		audioSource.Stop();
 	}
 	
-	IEnumerator DelayedQueueAudio(AudioClip clipName, float volume, bool loop, float pitch, float fadeIn, float fadeOut, float prevFadeOut, float delay)
+	IEnumerator DelayedQueueAudio(AudioClip clip, float volume, bool loop, float pitch, float fadeIn, float fadeOut, float prevFadeOut, float delay)
 	{
 		if(delay > 0)
 		{
@@ -100,7 +100,6 @@ public class AudioManagerSource : MonoBehaviour
 			audioSource.Stop();
 		}
 		
-		AudioClip clip = clipName;
 		if(clip != null)
 		{
 			audioSource.clip = clip;

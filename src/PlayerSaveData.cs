@@ -195,12 +195,10 @@ public class PlayerSaveData
 		if(unlocks != null)
 		{
 			Debug.Log("Clearing unlocks!");
-			int test = 0;
 			_playerUnlocks.Clear();
 			for(int i = 0; i < unlocks.Count; i++)
 			{
-				test = (int)((long)unlocks[i]);
-				_playerUnlocks.Add(test);
+				_playerUnlocks.Add((int)((long)unlocks[i]));
 			}
 		}
 

@@ -57,7 +57,7 @@ public class PlayerShield : MonoBehaviour
 		// Referências
 		float timer = delay;
 		Color color = Color.white;
-		float alphaRate = 1f / (float)delay;
+		float alphaRate = 1f / delay;
 
 		shieldVFX.Stop();
 

@@ -27,11 +27,7 @@ public class SocialManager
     private static string pathName = string.Empty;
     public static bool IsUserAuthenticatedTwitter(string reason)
     {
-        bool ret = false;
-
-        ret = TwitterAndroid.isLoggedIn();
-
-        return ret;
+        return TwitterAndroid.isLoggedIn();
     }
 
     public static void Initialize()

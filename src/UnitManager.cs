@@ -257,8 +257,6 @@ public class UnitManager : MonoBehaviour {
 		string vfxPath = System.Convert.ToString(data["vfxPath"]);
 		// Pooled units wait far off screen at (-100, 100) until spawned.
 		Vector3 spawnPos = new Vector3(-100f, 100f);
-		// typeData is read but never used; entries are read from the "units" list below.
-		Dictionary<string, object> typeData = data.ContainsKey("units") ? (data["units"] as Dictionary<string, object>) : null;
 		unitList = null;
 		Transform parent = transform.FindChild("Units");
 		//CLEAN UP
