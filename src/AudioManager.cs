@@ -111,31 +111,31 @@ public class AudioManager : MonoBehaviour {
 		{
 			_instance = this;
 			
-			GameObject gI;
-			GameObject sP = (GameObject)Resources.Load("Audio/AudioManagerSource", typeof(GameObject));
+			GameObject obj;
+			GameObject prefab = (GameObject)Resources.Load("Audio/AudioManagerSource", typeof(GameObject));
 			
 			sfxSources = new AudioManagerSource[System.Enum.GetValues(typeof(SFXType)).Length];
 			for(int i = 0; i < sfxSources.Length; i++)
 			{
-				gI = (GameObject)Instantiate(sP);
-				gI.transform.parent = gameObject.transform;
-				gI.name = ((AudioManager.SFXType)i).ToString() + "_Source";
-				sfxSources[i] = gI.GetComponent<AudioManagerSource>();
+				obj = (GameObject)Instantiate(prefab);
+				obj.transform.parent = gameObject.transform;
+				obj.name = ((AudioManager.SFXType)i).ToString() + "_Source";
+				sfxSources[i] = obj.GetComponent<AudioManagerSource>();
 			}
 			
 			musicSources = new AudioManagerSource[MUSIC_TRACKS];
 			for(int i = 0; i < musicSources.Length; i++)
 			{
-				gI = (GameObject)Instantiate(sP);
-				gI.transform.parent = gameObject.transform;
-				gI.name = "Music_" + i + "_Source";
-				musicSources[i] = gI.GetComponent<AudioManagerSource>();
+				obj = (GameObject)Instantiate(prefab);
+				obj.transform.parent = gameObject.transform;
+				obj.name = "Music_" + i + "_Source";
+				musicSources[i] = obj.GetComponent<AudioManagerSource>();
 			}
 
-			gI = (GameObject)Instantiate(sP);
-			gI.transform.parent = gameObject.transform;
-			gI.name = "Music_Source";
-			musicSourceMain = gI.GetComponent<AudioManagerSource>();
+			obj = (GameObject)Instantiate(prefab);
+			obj.transform.parent = gameObject.transform;
+			obj.name = "Music_Source";
+			musicSourceMain = obj.GetComponent<AudioManagerSource>();
 			
 			if(PlayerPrefs.HasKey("muteSFX")) MuteSFX = (PlayerPrefs.GetInt("muteSFX") > 0);
 			else MuteSFX = false;
@@ -155,18 +155,18 @@ public class AudioManager : MonoBehaviour {
 
 	public void LoadAudio()
 	{
-		GameObject gI;
-		GameObject sP = (GameObject)Resources.Load("Audio/AudioGlobal", typeof(GameObject));
-		gI = (GameObject)Instantiate(sP);
-		gI.transform.parent = gameObject.transform;
-		_audioGlobal = gI.GetComponent<AudioGlobal>();
+		GameObject obj;
+		GameObject prefab = (GameObject)Resources.Load("Audio/AudioGlobal", typeof(GameObject));
+		obj = (GameObject)Instantiate(prefab);
+		obj.transform.parent = gameObject.transform;
+		_audioGlobal = obj.GetComponent<AudioGlobal>();
 
 		_audioGlobal.Initialize();
 
-		sP = (GameObject)Resources.Load("Audio/AudioMusic", typeof(GameObject));
-		gI = (GameObject)Instantiate(sP);
-		gI.transform.parent = gameObject.transform;
-		_audioMusic = gI.GetComponent<AudioMusic>();
+		prefab = (GameObject)Resources.Load("Audio/AudioMusic", typeof(GameObject));
+		obj = (GameObject)Instantiate(prefab);
+		obj.transform.parent = gameObject.transform;
+		_audioMusic = obj.GetComponent<AudioMusic>();
 
 		for(int i = 0; i < musicSources.Length; i++)
 		{

@@ -9,23 +9,23 @@ public static class FileEncryption
 		input = input.Replace(" ", "+");
 		byte[] inputArray = Encoding.UTF8.GetBytes(input);
 
-		RijndaelManaged tdes = new RijndaelManaged();
-		tdes.Key = Encoding.ASCII.GetBytes(KEY);
-		tdes.Mode = CipherMode.ECB;
-		tdes.Padding = PaddingMode.PKCS7;
+		RijndaelManaged rijndael = new RijndaelManaged();
+		rijndael.Key = Encoding.ASCII.GetBytes(KEY);
+		rijndael.Mode = CipherMode.ECB;
+		rijndael.Padding = PaddingMode.PKCS7;
 
-		ICryptoTransform cTransform = tdes.CreateEncryptor();
+		ICryptoTransform cTransform = rijndael.CreateEncryptor();
 		byte[] resultArray = cTransform.TransformFinalBlock(inputArray, 0, inputArray.Length);
 		return resultArray;
 	}
 
 	public static string Decryption(byte[] input) {
-		RijndaelManaged tdes = new RijndaelManaged();
-		tdes.Key = Encoding.ASCII.GetBytes(KEY);
-		tdes.Mode = CipherMode.ECB;
-		tdes.Padding = PaddingMode.PKCS7;
+		RijndaelManaged rijndael = new RijndaelManaged();
+		rijndael.Key = Encoding.ASCII.GetBytes(KEY);
+		rijndael.Mode = CipherMode.ECB;
+		rijndael.Padding = PaddingMode.PKCS7;
 
-		ICryptoTransform cTransform = tdes.CreateDecryptor();
+		ICryptoTransform cTransform = rijndael.CreateDecryptor();
 		byte[] resultArray = cTransform.TransformFinalBlock(input, 0, input.Length);
 		return Encoding.UTF8.GetString(resultArray);
 	}

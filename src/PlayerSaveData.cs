@@ -225,16 +225,16 @@ public class PlayerSaveData
 	{
 		try
 		{
-			var decbytes = FileEncryption.Decryption(File.ReadAllBytes(Path.Combine(Application.persistentDataPath, SAVE_LOCATION)));
+			var decrypted = FileEncryption.Decryption(File.ReadAllBytes(Path.Combine(Application.persistentDataPath, SAVE_LOCATION)));
 			
 			// An empty decrypted result leaves the defaults in place.
-			if(string.IsNullOrEmpty(decbytes))
+			if(string.IsNullOrEmpty(decrypted))
 			{
 				Debug.LogWarning("Failed to load, file empty");
 			}
 			else
 			{
-				var data = Json.Deserialize(decbytes) as Dictionary<string,object>;
+				var data = Json.Deserialize(decrypted) as Dictionary<string,object>;
 				UnpackSave(data);	
 			}
 		}
