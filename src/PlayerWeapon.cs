@@ -110,7 +110,7 @@ public class PlayerWeapon : Weapon
 		weaponCollider.center = weaponCenter;
 
 		// Tiling grows with length so texels keep their density; size 15 with scroll 2 gives 4.
-		scrollTile.x = _size / 7.5f * scroll;
+		scrollTile.x = _size / PlayerController.DIST_WEAPON * scroll;
 		weaponMaterial.mainTextureScale = scrollTile;
 
 		// SFX

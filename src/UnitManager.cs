@@ -433,7 +433,7 @@ public class UnitManager : MonoBehaviour {
 				AudioManager.Instance.PlayAudioQueued(AudioManager.SFXType.ENEMY_AMBIENT, "EnemyAmbient1", true, 0.5f, 0f, 0.5f, 0f);
 			} else if (level == 5) {
 				AudioManager.Instance.PlayAudioQueued(AudioManager.SFXType.ENEMY_AMBIENT, "EnemyAmbient2", true, 0.5f, 0f, 0.5f, 0f);
-			} else if (level == MUSIC_INTENSITY_2) {
+			} else if (level == 12) {
 				AudioManager.Instance.PlayAudioQueued(AudioManager.SFXType.ENEMY_AMBIENT, "EnemyAmbient3", true, 0.5f, 0f, 0.5f, 0f);
 			}
 			//PROCESS LEVEL DOWN
